@@ -8,7 +8,7 @@ namespace Jalmelix.Mobile
 		/// <summary>
 		/// Verifica se a string começa com qualquer um da lista informada
 		/// </summary>
-		public static bool ComeçaCom(string str, params string[] strs)
+		public static bool ComeçaCom(this string str, params string[] strs)
 		{
 			// Both sides are lowered with the current culture, so matching ignores case; an empty
 			// strs gives false.
@@ -20,7 +20,7 @@ namespace Jalmelix.Mobile
 		/// <summary>
 		/// Verifica se a string termina com qualquer um da lista informada
 		/// </summary>
-		public static bool TerminaCom(string str, params string[] strs)
+		public static bool TerminaCom(this string str, params string[] strs)
 		{
 			return (from x in strs
 					where str.ToLower().EndsWith(x.ToLower())

@@ -4,7 +4,6 @@ using Android.Net;
 using Android.OS;
 using Android.Webkit;
 using Java.Lang;
-using Jalmelix.Mobile.Rede;
 using System.Globalization;
 using Xamarin.Forms;
 using Jalmelix.Mobile;

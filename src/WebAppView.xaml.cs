@@ -56,6 +56,15 @@ namespace Jalmelix.Mobile
             set;
         }
 
+        /// <summary>
+        /// Endereço da API de onde os arquivos são baixados.
+        /// </summary>
+        public string DomínioAPI
+        {
+            get;
+            set;
+        }
+
         public string LogoBase64
         {
             get;
@@ -78,7 +87,7 @@ namespace Jalmelix.Mobile
         {
             get
             {
-                return this.LayoutRoot.BackgroundColor;
+                return this.pnCentroBusy.BackgroundColor;
             }
             set
             {
@@ -346,7 +355,7 @@ namespace Jalmelix.Mobile
                     DadoJsonDownload dadosDownload = Newtonsoft.Json.JsonConvert.DeserializeObject<DadoJsonDownload>(
                         System.Text.ASCIIEncoding.UTF8.GetString(Convert.FromBase64String(b64)));
 
-                    dadosDownload.LinkArquivo = "https://api.example" + dadosDownload.LinkArquivo;
+                    dadosDownload.LinkArquivo = this.DomínioAPI + dadosDownload.LinkArquivo;
 
                     if (AppNativaBase.Corrente == null)
                         throw new Exception("App não foi configurado com a app nativa.");
@@ -477,6 +486,7 @@ namespace Jalmelix.Mobile
             this.pnWebView.Content = this.webView;
             this.AutoIdentificarArquivos = true;
             this.ParâmetrosURL = new string[] { };
+            this.DomínioAPI = "https://api.example";
 
             this.UrlsAbrirExternamente = new List<string>();
         }
