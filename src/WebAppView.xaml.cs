@@ -452,7 +452,7 @@ namespace Jalmelix.Mobile
                 }
             }
 
-            if (url.ComeçaCom("whatsapp://") || url.ComeçaCom("tel:") || url.ComeçaCom("mailto:"))
+            if (url.ComeçaCom("whatsapp://") || url.ComeçaCom("tel:") || url.ComeçaCom("mailto:") || url.ComeçaCom(this.UrlsAbrirExternamente.ToArray()))
             {
                 Device.OpenUri(new Uri(url));
                 return new ProcessaUrl2019Result(true, true);
