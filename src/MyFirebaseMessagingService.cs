@@ -49,7 +49,7 @@ namespace Jalmelix.Mobile
 
                     var notificationBuilder = new NotificationCompat.Builder(this)
                         .SetContentTitle(ApplicationInfo.LoadLabel(PackageManager).Replace("+", " "))
-                        .SetSmallIcon(push.ÍconePush)
+                        .SetSmallIcon(push.ConexãoPush.ÍconePush)
                         .SetContentText(messageBody)
                         .SetAutoCancel(true)
                         .SetShowWhen(false)
