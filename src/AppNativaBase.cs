@@ -54,8 +54,9 @@ namespace Jalmelix.Mobile
 
             var página = new MeuContadorWebAppView(Intent.GetStringExtra("cnpj"), Intent.GetBooleanExtra("beta", false));
 
-            if (!string.IsNullOrEmpty(Intent.GetStringExtra("api")))
-                página.DomínioAPI = Intent.GetStringExtra("api");
+            var api = Intent.GetStringExtra("api");
+            if (!string.IsNullOrEmpty(api))
+                página.DomínioAPI = api;
 
             new GlobalLayoutListener(this).AoExibirTeclado = página.DefineEspacoTecladoAndroid;
 

@@ -94,7 +94,7 @@ namespace Android.Util
 namespace Android.Graphics
 {
     public class Point : Java.Lang.Object { public int X, Y; }
-    public class Rect : Java.Lang.Object { public int Left, Top, Right, Bottom; }
+    public class Rect : Java.Lang.Object { public int Right, Bottom; }
 }
 
 namespace Android.Content.Res
