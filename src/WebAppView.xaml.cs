@@ -108,6 +108,12 @@ namespace Jalmelix.Mobile
         /// </summary>
         private static float HeightTecladoAndroid = 0;
 
+        /// <summary>
+        /// Counts the calls to Iniciar; a polling thread ends once a later call, on this or a new
+        /// page, has started its own.
+        /// </summary>
+        private static int ExecuçãoPolling = 0;
+
         public Func<string, bool> VerificaçãoSeÉArquivo
         {
             get;
@@ -223,14 +229,15 @@ namespace Jalmelix.Mobile
                     FechaSplash();
             });
 
-            // Background loop that never ends, polling the page every 2.5 s, or every 250 ms once
-            // the padding has changed.
+            // Background loop polling the page every 2.5 s, or every 250 ms once the padding has
+            // changed, until Iniciar runs again.
+            int execução = ++ExecuçãoPolling;
             new Thread(() =>
             {
                 bool tecladeou = false;
                 string tagRegistrada = "";
 
-                while (true)
+                while (execução == ExecuçãoPolling)
                 {
                     bool invocou = false;
 
