@@ -49,13 +49,13 @@ namespace Jalmelix.Mobile
 			}
 
 			string retorno = "";
-			string ufe = "0123456789";
+			string caracteresAceitos = "0123456789";
 
 			if (exceções != null)
 			{
 				foreach (char x in exceções)
 				{
-					ufe += x.ToString();
+					caracteresAceitos += x.ToString();
 				}
 			}
 
@@ -63,7 +63,7 @@ namespace Jalmelix.Mobile
 			{
 				// Matching is by exact char, so extra characters passed as exceções are kept
 				// wherever they appear; duplicates in exceções change nothing.
-				if (ufe.IndexOf(carac) != -1)
+				if (caracteresAceitos.IndexOf(carac) != -1)
 				{
 					retorno += carac.ToString();
 				}

@@ -174,13 +174,11 @@ namespace Jalmelix.Mobile
         /// </summary>
         public void DefineEspacoTecladoAndroid(float height)
         {
-            const float som = 64;
+            const float acréscimo = 64;
 
             var densidade = Android.Content.Res.Resources.System?.DisplayMetrics?.Density;
 
-            var desnity = som / densidade;
-
-            float offset = desnity ?? 1.0f;
+            float offset = acréscimo / densidade ?? 1.0f;
 
             HeightTecladoAndroid = height == 0 ? 0 : height + offset;
         }
@@ -215,13 +213,13 @@ namespace Jalmelix.Mobile
 
             this.DefineAoNavegar(ppN =>
             {
-                // Every navigation shows the splash again; ProcessaUrl2019 decides whether it
+                // Every navigation shows the splash again; ProcessaUrl decides whether it
                 // closes.
                 this.gdSplash.IsVisible = true;
                 gdSplash.FadeTo(1, 500);
 
                 var url = ppN.Url;
-                var resultado = ProcessaUrl2019(url);
+                var resultado = ProcessaUrl(url);
 
                 ppN.Cancelar = resultado.Cancelar;
 
@@ -323,7 +321,7 @@ namespace Jalmelix.Mobile
             this.DefineSource(link);
         }
 
-        private class ProcessaUrl2019Result
+        private class ProcessaUrlResult
         {
             public bool Cancelar
             {
@@ -339,7 +337,7 @@ namespace Jalmelix.Mobile
             /// <summary>
             /// Cancelling a navigation always closes the splash too.
             /// </summary>
-            public ProcessaUrl2019Result(bool cancelar, bool fechaSplash)
+            public ProcessaUrlResult(bool cancelar, bool fechaSplash)
             {
                 this.Cancelar = cancelar;
                 this.FechaSplash = fechaSplash || cancelar;
@@ -350,11 +348,11 @@ namespace Jalmelix.Mobile
         /// Routes a navigation: downloads, ignored links, external hosts and device schemes are
         /// cancelled; other links load in the web view.
         /// </summary>
-        private ProcessaUrl2019Result ProcessaUrl2019(string url)
+        private ProcessaUrlResult ProcessaUrl(string url)
         {
             if (url.Contains("/ad/"))
             {
-                using (WebClient wcSchedule = new WebClient())
+                using (WebClient wcDownload = new WebClient())
                 {
                     // Recupera base64 do dado do download
                     string b64 = url.Replace("/ad/", "℧").Split('℧').LastOrDefault();
@@ -380,12 +378,12 @@ namespace Jalmelix.Mobile
                     // Rejects file names that resolve outside the temp folder, such as ones
                     // containing "..".
                     if (!arquivoLocal.StartsWith(prefixoPastaTemp, StringComparison.Ordinal))
-                        return new ProcessaUrl2019Result(true, true);
+                        return new ProcessaUrlResult(true, true);
 
-                    wcSchedule.DownloadProgressChanged += (x, y) => Device.BeginInvokeOnMainThread(() =>
+                    wcDownload.DownloadProgressChanged += (x, y) => Device.BeginInvokeOnMainThread(() =>
                         this.pbDownload.Progress = y.ProgressPercentage * 0.01f);
 
-                    wcSchedule.DownloadFileCompleted += async (sender, e) => Device.BeginInvokeOnMainThread(async () =>
+                    wcDownload.DownloadFileCompleted += async (sender, e) => Device.BeginInvokeOnMainThread(async () =>
                     {
                         this.pnFundoDownload.IsVisible = false;
                         this.pnDownload.IsVisible = false;
@@ -430,16 +428,16 @@ namespace Jalmelix.Mobile
 
                     // Starts without waiting, so the navigation is cancelled while progress and
                     // completion come back through the events.
-                    wcSchedule.DownloadFileAsync(new Uri(dadosDownload.LinkArquivo), arquivoLocal);
+                    wcDownload.DownloadFileAsync(new Uri(dadosDownload.LinkArquivo), arquivoLocal);
                     #endregion
                 }
 
-                return new ProcessaUrl2019Result(true, true);
+                return new ProcessaUrlResult(true, true);
             }
 
             if (url.Contains("/bah/"))
             {
-                return new ProcessaUrl2019Result(true, true);
+                return new ProcessaUrlResult(true, true);
             }
 
             if (url.ComeçaCom("http") && !url.ComeçaCom(this.DomínioURL))
@@ -449,23 +447,23 @@ namespace Jalmelix.Mobile
                 // This domain loads inside the web view but still closes the splash.
                 if (url.Contains("globalbot.ai"))
                 {
-                    return new ProcessaUrl2019Result(false, true);
+                    return new ProcessaUrlResult(false, true);
                 }
 
                 if (!url.Contains(host))
                 {
                     Device.OpenUri(new Uri(url));
-                    return new ProcessaUrl2019Result(true, true);
+                    return new ProcessaUrlResult(true, true);
                 }
             }
 
             if (url.ComeçaCom("whatsapp://") || url.ComeçaCom("tel:") || url.ComeçaCom("mailto:") || url.ComeçaCom(this.UrlsAbrirExternamente.ToArray()))
             {
                 Device.OpenUri(new Uri(url));
-                return new ProcessaUrl2019Result(true, true);
+                return new ProcessaUrlResult(true, true);
             }
 
-            return new ProcessaUrl2019Result(false, false);
+            return new ProcessaUrlResult(false, false);
         }
 
         private void FechaSplash()
