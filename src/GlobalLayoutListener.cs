@@ -49,8 +49,7 @@ namespace Jalmelix.Mobile
 
             // This converts pixels to density-independent units, so 600 pixels at density 3 gives
             // 200. If the density is unavailable, the result falls back to 1.
-            var _keyboardHeight = (float?)keyboardHeight / Resources.System?.DisplayMetrics?.Density;
-            var keyboardHeightAjust = _keyboardHeight ?? 1f;
+            var keyboardHeightAjust = keyboardHeight / Resources.System?.DisplayMetrics?.Density ?? 1f;
 
             if (keyboardHeightAjust >= 0)
             {

@@ -10,7 +10,7 @@ namespace Jalmelix.Mobile
     /// </summary>
     public class MideroNavigationPage : NavigationPage
     {
-        public new View Content
+        public View Content
         {
             get
             {

@@ -35,11 +35,10 @@ namespace Jalmelix.Mobile
                 {
                     // Registers the current Firebase token with the hub under the user's tag;
                     // failures are swallowed so a token refresh never crashes the service.
-                    string teste = this.hub.Register(FirebaseInstanceId.Instance.Token, tag).RegistrationId;
+                    this.hub.Register(FirebaseInstanceId.Instance.Token, tag);
                 }
-                catch (System.Exception ex)
+                catch (System.Exception)
                 {
-                    var teste = ex.Message;
                 }
             }
         }

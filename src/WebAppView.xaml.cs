@@ -218,8 +218,7 @@ namespace Jalmelix.Mobile
                 this.gdSplash.IsVisible = true;
                 gdSplash.FadeTo(1, 500);
 
-                var url = ppN.Url;
-                var resultado = ProcessaUrl(url);
+                var resultado = ProcessaUrl(ppN.Url);
 
                 ppN.Cancelar = resultado.Cancelar;
 
@@ -256,7 +255,7 @@ namespace Jalmelix.Mobile
                                 var notificações = Funções.ApenasNúmeros("0" + await webView.EvaluateJavaScriptAsync("localStorage.getItem('QtdeItensNaoVisualizados')"));
 
                                 var usuário = string.IsNullOrEmpty(jsonUsuário) ? null :
-                                    Newtonsoft.Json.JsonConvert.DeserializeObject<WebAppView.UsuarioLogadoJson>(jsonUsuário.Replace("\\\"", "\""));
+                                    Newtonsoft.Json.JsonConvert.DeserializeObject<UsuarioLogadoJson>(jsonUsuário.Replace("\\\"", "\""));
 
                                 // Registers the push tag only when the logged-in identifier
                                 // changes, so polling does not re-register each cycle.
@@ -298,8 +297,6 @@ namespace Jalmelix.Mobile
 
             this.webView.Navigated += (a, b) =>
             {
-                var app = AppNativaBase.Corrente;
-
                 Device.InvokeOnMainThreadAsync(async () =>
                 {
                     // The first load sets the App flag in localStorage and reloads so the page can
@@ -358,7 +355,7 @@ namespace Jalmelix.Mobile
                     string b64 = url.Replace("/ad/", "℧").Split('℧').LastOrDefault();
 
                     DadoJsonDownload dadosDownload = Newtonsoft.Json.JsonConvert.DeserializeObject<DadoJsonDownload>(
-                        System.Text.ASCIIEncoding.UTF8.GetString(Convert.FromBase64String(b64)));
+                        Encoding.UTF8.GetString(Convert.FromBase64String(b64)));
 
                     dadosDownload.LinkArquivo = this.DomínioAPI + dadosDownload.LinkArquivo;
 
@@ -383,7 +380,7 @@ namespace Jalmelix.Mobile
                     wcDownload.DownloadProgressChanged += (x, y) => Device.BeginInvokeOnMainThread(() =>
                         this.pbDownload.Progress = y.ProgressPercentage * 0.01f);
 
-                    wcDownload.DownloadFileCompleted += async (sender, e) => Device.BeginInvokeOnMainThread(async () =>
+                    wcDownload.DownloadFileCompleted += (sender, e) => Device.BeginInvokeOnMainThread(async () =>
                     {
                         this.pnFundoDownload.IsVisible = false;
                         this.pnDownload.IsVisible = false;

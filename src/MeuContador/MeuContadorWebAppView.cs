@@ -29,7 +29,7 @@ namespace Jalmelix.Mobile.MeuContador
             }
 
             // Any address whose lower-cased form contains "/ad/" counts as a file.
-            VerificaçãoSeÉArquivo = new Func<string, bool>((url) => url.ToLower().Contains("/ad/"));
+            VerificaçãoSeÉArquivo = url => url.ToLower().Contains("/ad/");
         }
     }
 }
